@@ -80,7 +80,7 @@ namespace GanttPlugin
             int num2 = AGanttDG.ColumnIndexFromPoint(AX);
             if (num >= 0)
             {
-                item = this.GanttD.ItemByRowIndex(num);
+                item = AGantt.ItemByRowIndex(num);
             }
             GanttDataColumn column = AGanttDG.ColumnFromPoint(AX);
             if ((item != null) && (column != null))

@@ -470,5 +470,30 @@ namespace GanttPlugin
         }
 
         #endregion
+
+        private System.ComponentModel.IContainer components = null;
+        private KS.Gantt.Gantt GanttD;
+        private System.Windows.Forms.ImageList imList;
+        private KS.Gantt.GanttDataGrid GanttDG;
+        private System.Windows.Forms.TextBox tbFindText;
+        private System.Windows.Forms.Panel panelFilterText;
+        private System.Windows.Forms.Panel panelGantt;
+        private System.Windows.Forms.Panel pnlTopScroll;
+        private System.Windows.Forms.Panel panelSplitter;
+        private System.Windows.Forms.Panel pnlCellRight;
+        private System.Windows.Forms.Panel pnlCellLeft;
+        private System.Windows.Forms.Panel pnlCellBottom;
+        private System.Windows.Forms.Panel pnlCellTop;
+        private System.Windows.Forms.ComboBox comboBox1;
+        private System.Windows.Forms.Label lbDiagramBottomMessage;
+        private KS.Gantt.Gantt GanttDMoney;
+        private KS.Gantt.GanttDataGrid GanttDGMoney;
+        private System.Windows.Forms.PictureBox pbGanttPicture;
+        private System.Windows.Forms.PrintDialog GanttPrintDialog;
+        private System.Drawing.Printing.PrintDocument printGanttDocument;
+        private System.Windows.Forms.PrintPreviewDialog GanttPrintPreviewDialog;
+        private System.Windows.Forms.PageSetupDialog pageganttSetupDialog;
+        private System.Windows.Forms.ToolTip HintControl;
+        private System.Windows.Forms.Timer tmrEditRelation;
     }
 }
