@@ -118,6 +118,17 @@ namespace GanttPlugin
 
         public void SetMoneyView(bool AMoneyView)
         {
+            // скрытая пара не следует за якорями: ставим показываемую на место другой
+            if (AMoneyView)
+            {
+                GanttDMoney.Bounds = GanttD.Bounds;
+                GanttDGMoney.Bounds = GanttDG.Bounds;
+            }
+            else
+            {
+                GanttD.Bounds = GanttDMoney.Bounds;
+                GanttDG.Bounds = GanttDGMoney.Bounds;
+            }
             GanttD.Visible = !AMoneyView;
             GanttDG.Visible = !AMoneyView;
             GanttDMoney.Visible = AMoneyView;
@@ -501,8 +512,23 @@ namespace GanttPlugin
         #region Печать
         private void printGanttDocument_BeginPrint(object sender, PrintEventArgs e)
         {
+            // DrawToBitmap under Mono leaves out the panel's children: each shown one is painted in its place
             mPrintPicture = new Bitmap(panelGantt.Width, panelGantt.Height);
-            panelGantt.DrawToBitmap(mPrintPicture, new Rectangle(0, 0, panelGantt.Width, panelGantt.Height));
+            using (Graphics aGraphics = Graphics.FromImage(mPrintPicture))
+            {
+                aGraphics.Clear(panelGantt.BackColor);
+                for (int i = panelGantt.Controls.Count - 1; i >= 0; i--)
+                {
+                    Control aChild = panelGantt.Controls[i];
+                    if (!aChild.Visible) continue;
+                    aGraphics.ResetTransform();
+                    aGraphics.TranslateTransform(aChild.Left, aChild.Top);
+                    aGraphics.SetClip(new Rectangle(Point.Empty, aChild.Size));
+                    PaintEventArgs aArgs = new PaintEventArgs(aGraphics, aChild.ClientRectangle);
+                    InvokePaintBackground(aChild, aArgs);
+                    InvokePaint(aChild, aArgs);
+                }
+            }
         }
 
         private void printGanttDocument_PrintPage(object sender, PrintPageEventArgs e)
