@@ -302,10 +302,17 @@ namespace KS.Gantt
             Cursor = (aItem != null) && (e.X >= aItem.Bounds.Right - 4) ? Cursors.SizeWE : Cursors.Default;
             if (aItem == mHoverItem) return;
             mHoverItem = aItem;
-            string aText = null;
             if ((aItem != null) && (BarTooltips != TooltipDisplayOptions.None) && (ItemTooltip != null))
-                aText = ItemTooltip(this, new GanttItemEventArgs(aItem));
-            mToolTip.SetToolTip(this, aText);
+                mToolTip.Show(ItemTooltip(this, new GanttItemEventArgs(aItem)), this, e.X + 12, e.Y + 18, 5000);
+            else
+                mToolTip.Hide(this);
+        }
+
+        protected override void OnMouseLeave(EventArgs e)
+        {
+            base.OnMouseLeave(e);
+            mHoverItem = null;
+            mToolTip.Hide(this);
         }
 
         protected override void OnMouseUp(MouseEventArgs e)
