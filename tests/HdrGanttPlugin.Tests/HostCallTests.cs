@@ -29,6 +29,10 @@ namespace HdrGanttPlugin.Tests
             Assert.Equal(TaskItem.TaskPriorities.High, ((TaskItem)aAction).Priority);
             Assert.Equal("Иванов", Table.TaskColumns.ColumnByKey("Officer").ValueList[1].Text);
             Assert.Equal("a1", Get<Gantt>("GanttDMoney").ItemByRowIndex(0).Key);
+
+            mGantt.AddAction(false, "a4", "a3", "Акт", Day(20), Day(21), 0);
+            Assert.IsType<GroupItem>(Item(Diagram, "a3"));
+            Assert.Equal(4, mGantt.GetItemRowIndex("a4"));
         }
 
         [Fact]
