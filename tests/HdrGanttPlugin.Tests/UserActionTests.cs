@@ -82,6 +82,17 @@ namespace HdrGanttPlugin.Tests
         }
 
         [Fact]
+        public void Relations_WithoutTypeAreLeftToThePlainLine()
+        {
+            Rectangle aFrom = Item(Diagram, "a2").Bounds;
+            Rectangle aTo = Item(Diagram, "a3").Bounds;
+            Diagram.Relations.Add(Item(Diagram, "a2"), Item(Diagram, "a3"));
+            Point aMiddle = new Point((aFrom.Right + aTo.X) / 2, (aFrom.Y + aTo.Y) / 2 + Diagram.BarHeight / 2);
+            using (Bitmap aPicture = Paint(Diagram))
+                Assert.Contains(Enumerable.Range(-2, 5), ADY => aPicture.GetPixel(aMiddle.X, aMiddle.Y + ADY).ToArgb() == Blue);
+        }
+
+        [Fact]
         public void PopupMenu_RightClickOnBarOrTableRow()
         {
             Mouse(Diagram, "OnMouseDown", MouseButtons.Right, Middle(Item(Diagram, "a2")));
