@@ -309,7 +309,7 @@ namespace GanttPlugin
 
         private void GanttD_BeforeResizingItems(object sender, CancelEventArgs e)
         {
-            if (IsTableEditing()) e.Cancel = true;
+            GanttD_BeforeMovingItems(sender, e);
         }
 
         private void GanttD_ItemsMoved(object sender, EventArgs e)

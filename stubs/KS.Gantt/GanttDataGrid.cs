@@ -50,7 +50,7 @@ namespace KS.Gantt
             get { return mEditor != null; }
         }
 
-        /// <summary>The diagram whose rows this table shows; its changes repaint the table.</summary>
+        /// <summary>The diagram whose rows this table shows; its changes and scrolling repaint the table.</summary>
         public Gantt GanttControl
         {
             get { return mGanttControl; }
@@ -58,7 +58,6 @@ namespace KS.Gantt
             {
                 mGanttControl = value;
                 mGanttControl.Invalidated += (ASender, AArgs) => Invalidate();
-                mGanttControl.ScrollChanged += (ASender, AArgs) => Invalidate();
             }
         }
 

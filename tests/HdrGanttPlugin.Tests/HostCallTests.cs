@@ -265,17 +265,9 @@ namespace HdrGanttPlugin.Tests
                 mEvents.Calls.Skip(mEvents.Calls.Count - 4));
 
             Mouse(aMoneyTable, "OnMouseMove", MouseButtons.None, Cell(0, "Icons"));
-            Assert.Equal("Назначена\r\nНизкий приоритет", HintText());
+            Assert.Equal("Назначена\r\nНизкий приоритет", TooltipText(Get<ToolTip>("HintControl")));
             mGantt.SetMoneyView(false);
             Assert.True(Diagram.Visible && Table.Visible && !aMoney.Visible);
-        }
-
-        /// <summary>The text Mono's ToolTip shows after Show(text, control, ...).</summary>
-        protected string HintText()
-        {
-            ToolTip aHint = Get<ToolTip>("HintControl");
-            Control aWindow = (Control)typeof(ToolTip).GetField("tooltip_window", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(aHint);
-            return aWindow.Text;
         }
 
         [Fact]

@@ -78,6 +78,12 @@ namespace HdrGanttPlugin.Tests
             return (T)typeof(HdrVPluginGantt).GetField(AField, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(mPlugin);
         }
 
+        /// <summary>The text Mono's ToolTip shows after Show(text, control, ...).</summary>
+        protected static string TooltipText(ToolTip ATooltip)
+        {
+            return ((Control)typeof(ToolTip).GetField("tooltip_window", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ATooltip)).Text;
+        }
+
         protected Gantt Diagram { get { return Get<Gantt>("GanttD"); } }
         protected GanttDataGrid Table { get { return Get<GanttDataGrid>("GanttDG"); } }
 

@@ -15,11 +15,6 @@ namespace HdrGanttPlugin.Tests
     {
         private static readonly int Blue = Color.FromArgb(0, 0, 255).ToArgb();
 
-        private static string TooltipText(ToolTip ATooltip)
-        {
-            return ((Control)typeof(ToolTip).GetField("tooltip_window", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ATooltip)).Text;
-        }
-
         private double PixelsPerDay
         {
             get { return Diagram.Width / (Diagram.EndDate - Diagram.StartDate).TotalDays; }
