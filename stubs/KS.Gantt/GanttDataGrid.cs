@@ -118,10 +118,16 @@ namespace KS.Gantt
             int aRow = RowIndexFromPoint(AY);
             int aColumn = ColumnIndexFromPoint(AX);
             if ((aRow < 0) || (aColumn < 0)) return Rectangle.Empty;
+            return new Rectangle(Left + ColumnLeft(aColumn), Top + mGanttControl.RowTop(aRow), TaskColumns[aColumn].Width, mGanttControl.RowHeight);
+        }
+
+        /// <summary>The client x where a column starts: the widths of the shown columns before it.</summary>
+        private int ColumnLeft(int AIndex)
+        {
             int aLeft = 0;
-            for (int i = 0; i < aColumn; i++)
+            for (int i = 0; i < AIndex; i++)
                 if (TaskColumns[i].Visible) aLeft += TaskColumns[i].Width;
-            return new Rectangle(Left + aLeft, Top + mGanttControl.RowTop(aRow), TaskColumns[aColumn].Width, mGanttControl.RowHeight);
+            return aLeft;
         }
 
         /// <summary>What a cell shows: the property, or the ValueList text whose Value it is.</summary>
@@ -141,6 +147,7 @@ namespace KS.Gantt
             int aRowHeight = mGanttControl.RowHeight;
             aGraphics.FillRectangle(Brushes.Gainsboro, 0, 0, Width, aHeader);
             StringFormat aFormat = new StringFormat { LineAlignment = StringAlignment.Center, Trimming = StringTrimming.EllipsisCharacter, FormatFlags = StringFormatFlags.NoWrap };
+            Font aBold = new Font(Font, FontStyle.Bold);
             for (int aRow = mGanttControl.FirstRow; aRow <= mGanttControl.MaxRowIndex; aRow++)
             {
                 GanttItem aItem = mGanttControl.ItemByRowIndex(aRow);
@@ -150,14 +157,13 @@ namespace KS.Gantt
                 foreach (GanttDataColumn aColumn in TaskColumns)
                 {
                     if (!aColumn.Visible) continue;
-                    Font aFont = aItem is GroupItem ? new Font(Font, FontStyle.Bold) : Font;
-                    aGraphics.DrawString(CellText(aItem, aColumn), aFont, Brushes.Black, new RectangleF(aLeft + 2, aTop, aColumn.Width - 4, aRowHeight), aFormat);
+                    aGraphics.DrawString(CellText(aItem, aColumn), aItem is GroupItem ? aBold : Font, Brushes.Black, new RectangleF(aLeft + 2, aTop, aColumn.Width - 4, aRowHeight), aFormat);
                     aLeft += aColumn.Width;
                     aGraphics.DrawLine(Pens.Silver, aLeft - 1, aTop, aLeft - 1, aTop + aRowHeight);
                 }
                 aGraphics.DrawLine(Pens.Silver, 0, aTop + aRowHeight - 1, Width, aTop + aRowHeight - 1);
             }
-            aGraphics.FillRectangle(Brushes.Gainsboro, 0, 0, Width, aHeader);
+            aBold.Dispose();
             int aCaptionLeft = 0;
             foreach (GanttDataColumn aColumn in TaskColumns)
             {
@@ -199,10 +205,7 @@ namespace KS.Gantt
             if (aArgs.Cancel) return;
             mEditItem = aItem;
             mEditColumn = aColumn;
-            int aLeft = 0;
-            for (int i = 0; i < SelectedColumnIndex; i++)
-                if (TaskColumns[i].Visible) aLeft += TaskColumns[i].Width;
-            mEditor = new TextBox { Text = CellText(aItem, aColumn), Bounds = new Rectangle(aLeft, mGanttControl.RowTop(SelectedRowIndex), aColumn.Width, mGanttControl.RowHeight) };
+            mEditor = new TextBox { Text = CellText(aItem, aColumn), Bounds = new Rectangle(ColumnLeft(SelectedColumnIndex), mGanttControl.RowTop(SelectedRowIndex), aColumn.Width, mGanttControl.RowHeight) };
             mEditor.KeyDown += Editor_KeyDown;
             Controls.Add(mEditor);
             mEditor.Focus();
