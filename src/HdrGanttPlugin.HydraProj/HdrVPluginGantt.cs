@@ -252,6 +252,7 @@ namespace GanttPlugin
                     }
                     this.panelSplitter.Visible = false;
                     this.SetLongColumnList();
+                    this.GanttDG.Visible = true;
                     this.GanttDG.Width = this.panelGantt.Width - num;
                     break;
                 }

@@ -174,6 +174,7 @@ namespace HdrGanttPlugin.Tests
             Assert.Equal(0, Diagram.Left);
 
             mGantt.SetTableView(1);
+            Assert.True(Table.Visible);
             Assert.Equal(Get<Panel>("panelGantt").Width - Diagram.Width, Table.Width);
             Assert.True(Diagram.Width <= 18);
 
