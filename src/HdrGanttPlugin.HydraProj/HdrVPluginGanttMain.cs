@@ -317,6 +317,8 @@ namespace GanttPlugin
             bool aWeekend = false;
             foreach (GanttItem GI in GanttD.SelectedItems)
                 if (DoItemDatesChanged(GanttD, GI, 0)) aWeekend = true;
+            // скрытая метка не следует за якорями: ставим её под диаграмму
+            lbDiagramBottomMessage.Top = panelGantt.Height - lbDiagramBottomMessage.Height;
             lbDiagramBottomMessage.Visible = aWeekend;
         }
 

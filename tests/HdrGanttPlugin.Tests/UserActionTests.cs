@@ -145,6 +145,7 @@ namespace HdrGanttPlugin.Tests
             Assert.Equal(new DateTime(2026, 3, 21).ToShortDateString(), aAction.GetProperty("PlanedFinish"));
             Assert.Equal(new[] { "OnItemUpdated(a3, 0, StartDate)", "OnItemUpdated(a3, 0, PlanedFinish)" }, mEvents.Calls.Skip(mEvents.Calls.Count - 2));
             Assert.True(aMessage.Visible);
+            Assert.Equal(Diagram.Bottom, aMessage.Top);
 
             Drag(new Point(aAction.Bounds.Right - 2, aAction.Bounds.Y + 5), 2);
             Assert.Equal(new DateTime(2026, 3, 17), aAction.StartDate);
