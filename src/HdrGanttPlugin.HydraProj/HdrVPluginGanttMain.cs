@@ -133,6 +133,8 @@ namespace GanttPlugin
             GanttDG.Visible = !AMoneyView;
             GanttDMoney.Visible = AMoneyView;
             GanttDGMoney.Visible = AMoneyView;
+            // рамка ячейки принадлежит основной таблице
+            if (AMoneyView) HideSelectedCell(); else UpdateSelectedCell();
         }
 
         public void Print(int APrintMode)
@@ -408,7 +410,7 @@ namespace GanttPlugin
 
         private void GanttDG_SelectedRowIndexChanged(object sender, EventArgs e)
         {
-            UpdateSelectedCell();
+            if (sender == GanttDG) UpdateSelectedCell();
             GanttDataGrid aGrid = sender as GanttDataGrid;
             GanttItem GI = aGrid.GanttControl.ItemByRowIndex(aGrid.SelectedRowIndex);
             if (GI != null) m_InterfaceEvents.OnDiagramTaskSelected(GI.GetProperty("ind").ToString());

@@ -253,22 +253,28 @@ namespace HdrGanttPlugin.Tests
         [Fact]
         public void MoneyView_ShownInPlaceAndItsEventsSayMoney()
         {
+            Panel aFrameTop = Get<Panel>("pnlCellTop");
+            Mouse(Table, "OnMouseDown", MouseButtons.Left, Cell(2, "StartDate"));
             mGantt.SetMoneyView(true);
             Gantt aMoney = Get<Gantt>("GanttDMoney");
             GanttDataGrid aMoneyTable = Get<GanttDataGrid>("GanttDGMoney");
             Assert.True(aMoney.Visible && aMoneyTable.Visible);
             Assert.False(Diagram.Visible || Table.Visible);
             Assert.Equal(Diagram.Bounds, aMoney.Bounds);
+            Assert.False(aFrameTop.Visible);
 
             Mouse(aMoney, "OnMouseDown", MouseButtons.Right, Middle(Item(aMoney, "a1")));
             Mouse(aMoneyTable, "OnMouseUp", MouseButtons.Right, Cell(0, "Text"));
             Assert.Equal(new[] { "OnDiagramTaskSelected(a1)", "OnDiagramSelectionChanged()", "OnPopupMenuGanntItem(True, a1)", "OnPopupMenuGanntItem(True, a1)" },
                 mEvents.Calls.Skip(mEvents.Calls.Count - 4));
+            Mouse(aMoneyTable, "OnMouseDown", MouseButtons.Left, Cell(0, "Text"));
+            Assert.Equal("OnDiagramTaskSelected(a1)", mEvents.Calls.Last());
+            Assert.False(aFrameTop.Visible);
 
             Mouse(aMoneyTable, "OnMouseMove", MouseButtons.None, Cell(0, "Icons"));
             Assert.Equal("Назначена\r\nНизкий приоритет", TooltipText(Get<ToolTip>("HintControl")));
             mGantt.SetMoneyView(false);
-            Assert.True(Diagram.Visible && Table.Visible && !aMoney.Visible);
+            Assert.True(Diagram.Visible && Table.Visible && !aMoney.Visible && aFrameTop.Visible);
         }
 
         [Fact]
