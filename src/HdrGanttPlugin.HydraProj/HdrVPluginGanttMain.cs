@@ -516,7 +516,7 @@ namespace GanttPlugin
         #region Печать
         private void printGanttDocument_BeginPrint(object sender, PrintEventArgs e)
         {
-            // DrawToBitmap under Mono leaves out the panel's children: each shown one is painted in its place
+            // DrawToBitmap под Mono не рисует дочерние элементы панели: каждый видимый рисуем на его месте
             mPrintPicture = new Bitmap(panelGantt.Width, panelGantt.Height);
             using (Graphics aGraphics = Graphics.FromImage(mPrintPicture))
             {
