@@ -44,8 +44,10 @@ namespace HdrGanttPlugin.Tests
             Assert.Same(Item(Diagram, "g1"), Item(Diagram, "a3").ParentItem);
             Assert.Contains("OnItemUpdated(g1, 0, StartDate)", mEvents.Calls);
             Assert.Contains("OnItemUpdated(g1, 0, PlanedFinish)", mEvents.Calls);
+            mEvents.Calls.Clear();
             mGantt.MoveToNewParent("a1", "");
             Assert.Null(Item(Diagram, "a1").ParentItem);
+            Assert.Contains("OnItemUpdated(g1, 0, PlanedFinish)", mEvents.Calls);
         }
 
         [Fact]
