@@ -680,7 +680,8 @@ namespace GanttPlugin
         public void TableEditingCancel()
         {
             this.GanttDG.EndEdit(false);
-            this.DoSetOfficer = false;
+            // Leave при скрытии списка придёт, только если список в фокусе
+            this.DoSetOfficer = !this.comboBox1.Focused;
             this.comboBox1.Visible = false;
         }
 

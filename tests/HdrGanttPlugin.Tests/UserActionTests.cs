@@ -201,6 +201,7 @@ namespace HdrGanttPlugin.Tests
         [Fact]
         public void Officer_ChosenInTheBoxIsSetWhenItIsLeft()
         {
+            mGantt.TableEditingCancel();
             Mouse(Table, "OnMouseDown", MouseButtons.Left, Cell(1, "Officer"));
             Key(Table, Keys.F2);
             ComboBox aBox = Get<ComboBox>("comboBox1");
