@@ -288,6 +288,7 @@ namespace GanttPlugin
 
         public void SetDoneTasksView(bool AEnabled)
         {
+            this.mDoneTasksView = AEnabled;
             for (int i = 0; i < this.GanttD.Tasks.Count; i++)
             {
                 TaskItem item = this.GanttD.Tasks[i];

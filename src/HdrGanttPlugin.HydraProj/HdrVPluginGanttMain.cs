@@ -35,6 +35,7 @@ namespace GanttPlugin
         /// </summary>
         private Dictionary<string, int> mRelationTypes = new Dictionary<string, int>();
         private int mSplitterMouseX;
+        private bool mDoneTasksView = true;
         private Bitmap mPrintPicture;
 
         public HdrVPluginGantt()
@@ -441,6 +442,8 @@ namespace GanttPlugin
                     GI.Visible = aShowAll || (GI.Text.IndexOf(aText, StringComparison.OrdinalIgnoreCase) >= 0);
                 aGantt.EndUpdate();
             }
+            // выполненные действия, скрытые хостом, поиск не показывает
+            if (!mDoneTasksView) SetDoneTasksView(false);
         }
 
         private void tbFindText_Enter(object sender, EventArgs e)

@@ -200,6 +200,8 @@ namespace HdrGanttPlugin.Tests
             Assert.False(mGantt.IsItemVisible("a1"));
             Assert.True(mGantt.IsItemVisible("a2"));
             Assert.Equal(-1, mGantt.GetItemRowIndex("a1"));
+            Get<TextBox>("tbFindText").Text = "";
+            Assert.False(mGantt.IsItemVisible("a1"));
             mGantt.SetDoneTasksView(true);
             Assert.True(mGantt.IsItemVisible("a1"));
         }
