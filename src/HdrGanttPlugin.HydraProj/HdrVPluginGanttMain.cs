@@ -36,6 +36,7 @@ namespace GanttPlugin
         private Dictionary<string, int> mRelationTypes = new Dictionary<string, int>();
         private int mSplitterMouseX;
         private bool mDoneTasksView = true;
+        private bool mMoneyView;
         private Bitmap mPrintPicture;
 
         public HdrVPluginGantt()
@@ -119,11 +120,17 @@ namespace GanttPlugin
 
         public void SetMoneyView(bool AMoneyView)
         {
+            // пара уже показана; скрытая могла отстать от якорей
+            if (AMoneyView == mMoneyView) return;
+            mMoneyView = AMoneyView;
             // скрытая пара не следует за якорями: ставим показываемую на место другой
             if (AMoneyView)
             {
                 GanttDMoney.Bounds = GanttD.Bounds;
                 GanttDGMoney.Bounds = GanttDG.Bounds;
+                // и диапазон дат другой: своего диаграмме по деньгам никто не задаёт
+                GanttDMoney.StartDate = GanttD.StartDate;
+                GanttDMoney.EndDate = GanttD.EndDate;
             }
             else
             {

@@ -257,6 +257,9 @@ namespace HdrGanttPlugin.Tests
         [Fact]
         public void MoneyView_ShownInPlaceAndItsEventsSayMoney()
         {
+            Rectangle aMain = Diagram.Bounds;
+            mGantt.SetMoneyView(false);
+            Assert.Equal(aMain, Diagram.Bounds);
             Panel aFrameTop = Get<Panel>("pnlCellTop");
             Mouse(Table, "OnMouseDown", MouseButtons.Left, Cell(2, "StartDate"));
             mGantt.SetMoneyView(true);
@@ -265,6 +268,7 @@ namespace HdrGanttPlugin.Tests
             Assert.True(aMoney.Visible && aMoneyTable.Visible);
             Assert.False(Diagram.Visible || Table.Visible);
             Assert.Equal(Diagram.Bounds, aMoney.Bounds);
+            Assert.True(aMoney.ClientRectangle.Contains(Middle(Item(aMoney, "a1"))));
             Assert.False(aFrameTop.Visible);
 
             Mouse(aMoney, "OnMouseDown", MouseButtons.Right, Middle(Item(aMoney, "a1")));
