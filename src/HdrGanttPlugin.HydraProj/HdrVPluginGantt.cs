@@ -297,6 +297,8 @@ namespace GanttPlugin
                     item.Visible = AEnabled;
                 }
             }
+            // показанные снова действия подчиняются поиску
+            if (AEnabled) this.textBox1_TextChanged(this, EventArgs.Empty);
         }
 
         private void GanttD_MouseDown(object sender, MouseEventArgs e)

@@ -202,7 +202,10 @@ namespace HdrGanttPlugin.Tests
             Assert.Equal(-1, mGantt.GetItemRowIndex("a1"));
             Get<TextBox>("tbFindText").Text = "";
             Assert.False(mGantt.IsItemVisible("a1"));
+            Get<TextBox>("tbFindText").Text = "Проект";
             mGantt.SetDoneTasksView(true);
+            Assert.False(mGantt.IsItemVisible("a1"));
+            Get<TextBox>("tbFindText").Text = "";
             Assert.True(mGantt.IsItemVisible("a1"));
         }
 
