@@ -52,7 +52,7 @@ namespace GanttPlugin
                 m_InterfaceEvents.OnItemUpdated(ANewParent, 0, "StartDate");
                 m_InterfaceEvents.OnItemUpdated(ANewParent, 0, "PlanedFinish");
 
-                if ((OldParentInd != "") && (GetItemByID(this.GanttD, OldParentInd) is GroupItem) && ((GetItemByID(this.GanttD, OldParentInd) as GroupItem).ChildCount > 0))
+                if ((OldParentInd != "") && ((GetItemByID(this.GanttD, OldParentInd) as GroupItem)?.ChildCount > 0))
                 {
                     m_InterfaceEvents.OnItemUpdated(OldParentInd, 0, "StartDate");
                     m_InterfaceEvents.OnItemUpdated(OldParentInd, 0, "PlanedFinish");
