@@ -343,7 +343,7 @@ namespace GanttPlugin
                         else if (e.Item.FormatStyle.ForegroundStyle.Color == Color.Blue) mBFS.BackgroundStyle.Color = Color.DarkBlue;
                         else if (e.Item.FormatStyle.ForegroundStyle.Color == Color.Red) mBFS.BackgroundStyle.Color = Color.Crimson;
                         else if (e.Item.FormatStyle.ForegroundStyle.Color == Color.Green) mBFS.BackgroundStyle.Color = Color.DarkGreen;
-                        mBFS.BackgroundStyle.FillRectangle((Graphics)e.Graphics, aDraw);
+                        mBFS.BackgroundStyle.FillRectangle(e.Graphics, aDraw);
                         aOffset = 0;
                     }
                     
@@ -377,18 +377,17 @@ namespace GanttPlugin
                         else if (e.Item.FormatStyle.ForegroundStyle.Color == Color.Red) mBFS.BackgroundStyle.Color = Color.Crimson;
                         else if (e.Item.FormatStyle.ForegroundStyle.Color == Color.Green) mBFS.BackgroundStyle.Color = Color.DarkGreen;
 
-                        mBFS.BackgroundStyle.FillRectangle((Graphics)e.Graphics, aDraw);
+                        mBFS.BackgroundStyle.FillRectangle(e.Graphics, aDraw);
 
 
                         mBFS.BackgroundStyle.Color = Color.White;
-                        mBFS.BackgroundStyle.FillRectangle((Graphics)e.Graphics, e.Item.Bounds);
+                        mBFS.BackgroundStyle.FillRectangle(e.Graphics, e.Item.Bounds);
                     }
                     mBFS.BackgroundStyle.Color = Color.FromArgb(255, e.Item.FormatStyle.ForegroundStyle.Color);
 
                     aDraw.X = e.Item.Bounds.X;
                     aDraw.Y = e.Item.Bounds.Y;
-                    double ABarWidth1 = e.Item.Bounds.Width + 1 ;
-                    int aBarWidth = (int)Math.Round(ABarWidth1 * aTI.PercentDone);
+                    int aBarWidth = (int)Math.Round((e.Item.Bounds.Width + 1) * aTI.PercentDone);
                     aDraw.Height = e.Item.Bounds.Height + 1;
                     aDraw.Width = aBarWidth;
                     mBFS.BackgroundStyle.FillRectangle(e.Graphics, aDraw);
@@ -422,22 +421,21 @@ namespace GanttPlugin
                 aDraw.Width = aDraw.Width - 5;
                 aDraw.Height = 2;
 
-                double RigthFinish = (aDraw.Right - aDraw.X) / 2;
-                int RigthFinish1 = aDraw.X + (int)Math.Round(RigthFinish);
+                int aMiddleX = aDraw.X + aDraw.Width / 2;
 
                 Point MPoint1 = new Point(aDraw.X, aDraw.Y);
-                Point MPoint2 = new Point(RigthFinish1 - 5, aDraw.Y);
+                Point MPoint2 = new Point(aMiddleX - 5, aDraw.Y);
                 mBFS.BorderStyle.DrawLine(e.Graphics, MPoint1, MPoint2);
 
-                MPoint1 = new Point(RigthFinish1 - 5, aDraw.Y);
-                MPoint2 = new Point(RigthFinish1, aDraw.Y - 5);
+                MPoint1 = new Point(aMiddleX - 5, aDraw.Y);
+                MPoint2 = new Point(aMiddleX, aDraw.Y - 5);
                 mBFS.BorderStyle.DrawLine(e.Graphics, MPoint1, MPoint2);
 
-                MPoint1 = new Point(RigthFinish1 - 1, aDraw.Y - 5);
-                MPoint2 = new Point(RigthFinish1 + 4, aDraw.Y);
+                MPoint1 = new Point(aMiddleX - 1, aDraw.Y - 5);
+                MPoint2 = new Point(aMiddleX + 4, aDraw.Y);
                 mBFS.BorderStyle.DrawLine(e.Graphics, MPoint1, MPoint2);
 
-                MPoint1 = new Point(RigthFinish1 + 4, aDraw.Y);
+                MPoint1 = new Point(aMiddleX + 4, aDraw.Y);
                 MPoint2 = new Point(aDraw.Right, aDraw.Y);
                 mBFS.BorderStyle.DrawLine(e.Graphics, MPoint1, MPoint2);
 

@@ -77,7 +77,6 @@ namespace GanttPlugin
         {
             GanttItem item = null;
             int num = AGanttDG.RowIndexFromPoint(AY);
-            int num2 = AGanttDG.ColumnIndexFromPoint(AX);
             if (num >= 0)
             {
                 item = AGantt.ItemByRowIndex(num);
@@ -98,7 +97,7 @@ namespace GanttPlugin
                         string hint = this.GetTaskIconsHint(AGanttDG, AGantt, item, column);
                         if ((hint != null) && (hint != ""))
                         {
-                            this.HintControl.Show(hint, AGanttDG, new Point(AX, AY), 0xbb8);
+                            this.HintControl.Show(hint, AGanttDG, new Point(AX, AY), 3000);
                         }
                     }
                 }
@@ -235,7 +234,7 @@ namespace GanttPlugin
                 case 1:
                 {
                     int num = 0;
-                    if ((((this.GanttD.Tasks.Count * 0x18) + (this.GanttD.Groups.Count * 0x18)) + this.GanttD.HeaderManager.Height) <= this.GanttD.Height)
+                    if ((((this.GanttD.Tasks.Count * 24) + (this.GanttD.Groups.Count * 24)) + this.GanttD.HeaderManager.Height) <= this.GanttD.Height)
                     {
                         num = 1;
                         this.GanttD.Width = 1;
@@ -243,8 +242,8 @@ namespace GanttPlugin
                     }
                     else
                     {
-                        num = 0x12;
-                        this.GanttD.Width = 0x12;
+                        num = 18;
+                        this.GanttD.Width = 18;
                         this.GanttD.Left = this.panelGantt.Width - this.GanttD.Width;
                         this.pnlTopScroll.Top = this.GanttD.Top;
                         this.pnlTopScroll.Left = this.GanttD.Left;
@@ -340,7 +339,7 @@ namespace GanttPlugin
                             AEndP = AStartP;
                             AStartP = point;
                         }
-                        AResult = (Math.Abs((int) (this.MDbClick.X - AEndP.X)) < 3) && ((this.MDbClick.Y > AStartP.Y) && (this.MDbClick.Y < AEndP.Y));
+                        AResult = (Math.Abs(this.MDbClick.X - AEndP.X) < 3) && ((this.MDbClick.Y > AStartP.Y) && (this.MDbClick.Y < AEndP.Y));
                     }
                     else if (AStartP.Y == AEndP.Y)
                     {
@@ -350,7 +349,7 @@ namespace GanttPlugin
                             AEndP = AStartP;
                             AStartP = point;
                         }
-                        AResult = (Math.Abs((int) (this.MDbClick.Y - AEndP.Y)) < 3) && ((this.MDbClick.X > AStartP.X) && (this.MDbClick.X < AEndP.X));
+                        AResult = (Math.Abs(this.MDbClick.Y - AEndP.Y) < 3) && ((this.MDbClick.X > AStartP.X) && (this.MDbClick.X < AEndP.X));
                     }
                     else
                     {
@@ -369,7 +368,7 @@ namespace GanttPlugin
             bool iSDbClick = false;
             if (relType == 2)
             {
-                if ((e.Item2.Bounds.Right - e.Item1.Bounds.Right) > 0x13)
+                if ((e.Item2.Bounds.Right - e.Item1.Bounds.Right) > 19)
                 {
                     this.p1.X = e.Item1.Bounds.Right;
                     this.p1.Y = e.Item1.Bounds.Y + 8;
@@ -387,7 +386,7 @@ namespace GanttPlugin
                     this.p1.X = this.p2.X;
                     if (e.Item2.Bounds.X < e.Item1.Bounds.X)
                     {
-                        this.p1.Y = e.Item2.Bounds.Y + 0x10;
+                        this.p1.Y = e.Item2.Bounds.Y + 16;
                     }
                     else
                     {
@@ -402,7 +401,7 @@ namespace GanttPlugin
                     if ((e.Item2.Bounds.X - e.Item1.Bounds.X) > 20)
                     {
                         this.p1.X = e.Item2.Bounds.X;
-                        this.p1.Y = e.Item1.Bounds.Y + 0x10;
+                        this.p1.Y = e.Item1.Bounds.Y + 16;
                         this.p2.X = this.p1.X;
                         this.p2.Y = e.Item2.Bounds.Y + 8;
                         e.Graphics.DrawLine(pen, this.p1, this.p2);
@@ -441,7 +440,7 @@ namespace GanttPlugin
                     e.Graphics.DrawLine(pen, this.p1, this.p2);
                     this.IsDbClickOnRelation(this.p1, this.p2, ref iSDbClick);
                     this.p1.X = this.p2.X;
-                    this.p1.Y = e.Item2.Bounds.Y + 0x10;
+                    this.p1.Y = e.Item2.Bounds.Y + 16;
                     pen.CustomEndCap = this.bigArrow;
                     e.Graphics.DrawLine(pen, this.p2, this.p1);
                     this.IsDbClickOnRelation(this.p2, this.p1, ref iSDbClick);
@@ -468,7 +467,7 @@ namespace GanttPlugin
             }
             if (relType == 3)
             {
-                if ((e.Item1.Bounds.X > e.Item2.Bounds.X) && (Math.Abs((int) (e.Item1.Bounds.X - e.Item2.Bounds.X)) > 20))
+                if ((e.Item1.Bounds.X > e.Item2.Bounds.X) && (Math.Abs(e.Item1.Bounds.X - e.Item2.Bounds.X) > 20))
                 {
                     this.p1.X = e.Item1.Bounds.X;
                     this.p1.Y = e.Item1.Bounds.Y + 8;
@@ -478,14 +477,14 @@ namespace GanttPlugin
                     this.IsDbClickOnRelation(this.p1, this.p2, ref iSDbClick);
                     pen.CustomEndCap = this.bigArrow;
                     this.p1.X = this.p2.X;
-                    this.p1.Y = e.Item2.Bounds.Y + 0x10;
+                    this.p1.Y = e.Item2.Bounds.Y + 16;
                     e.Graphics.DrawLine(pen, this.p2, this.p1);
                     this.IsDbClickOnRelation(this.p2, this.p1, ref iSDbClick);
                 }
-                else if (Math.Abs((int) (e.Item2.Bounds.X - e.Item1.Bounds.X)) >= 20)
+                else if (Math.Abs(e.Item2.Bounds.X - e.Item1.Bounds.X) >= 20)
                 {
                     this.p2.X = e.Item1.Bounds.X + 1;
-                    this.p2.Y = e.Item1.Bounds.Y + 0x10;
+                    this.p2.Y = e.Item1.Bounds.Y + 16;
                     this.p1.X = this.p2.X;
                     this.p1.Y = e.Item2.Bounds.Y + 8;
                     e.Graphics.DrawLine(pen, this.p2, this.p1);
@@ -548,7 +547,7 @@ namespace GanttPlugin
                     else
                     {
                         this.p1.X = this.p2.X;
-                        this.p1.Y = e.Item2.Bounds.Y + 0x10;
+                        this.p1.Y = e.Item2.Bounds.Y + 16;
                         pen.CustomEndCap = this.bigArrow;
                         e.Graphics.DrawLine(pen, this.p2, this.p1);
                         this.IsDbClickOnRelation(this.p2, this.p1, ref iSDbClick);
@@ -585,7 +584,7 @@ namespace GanttPlugin
                     else
                     {
                         this.p1.X = this.p2.X;
-                        this.p1.Y = e.Item2.Bounds.Y + 0x10;
+                        this.p1.Y = e.Item2.Bounds.Y + 16;
                     }
                     pen.CustomEndCap = this.bigArrow;
                     e.Graphics.DrawLine(pen, this.p2, this.p1);
@@ -595,7 +594,7 @@ namespace GanttPlugin
             }
             else if (relType == 0)
             {
-                if ((Math.Abs((int) (e.Item1.Bounds.Right - e.Item2.Bounds.Right)) < 20) || ((e.Item2.Bounds.Width < 20) && (e.Item2.Bounds.X > e.Item1.Bounds.Right)))
+                if ((Math.Abs(e.Item1.Bounds.Right - e.Item2.Bounds.Right) < 20) || ((e.Item2.Bounds.Width < 20) && (e.Item2.Bounds.X > e.Item1.Bounds.Right)))
                 {
                     this.p1.X = e.Item1.Bounds.Right;
                     this.p1.Y = e.Item1.Bounds.Y + 8;
@@ -625,7 +624,7 @@ namespace GanttPlugin
                         this.IsDbClickOnRelation(this.p2, this.p1, ref iSDbClick);
                         if (e.Item1.Bounds.X > e.Item2.Bounds.X)
                         {
-                            this.p2.Y = e.Item2.Bounds.Y + 0x10;
+                            this.p2.Y = e.Item2.Bounds.Y + 16;
                         }
                         else
                         {
@@ -670,8 +669,7 @@ namespace GanttPlugin
             if ((itemByID != null) && (itemByID is TaskItem))
             {
                 (itemByID as TaskItem).IsMilestone = AIsMileStone;
-                bool flag = AIsMileStone;
-                (itemByID as TaskItem).SetProperty("IsMilestone", flag);
+                (itemByID as TaskItem).SetProperty("IsMilestone", AIsMileStone);
             }
         }
 
