@@ -74,7 +74,7 @@ namespace GanttPlugin
             this.pnlCellLeft = new System.Windows.Forms.Panel();
             this.pnlCellBottom = new System.Windows.Forms.Panel();
             this.pnlCellTop = new System.Windows.Forms.Panel();
-            this.comboBox1 = new System.Windows.Forms.ComboBox();
+            this.cbOfficer = new System.Windows.Forms.ComboBox();
             this.lbDiagramBottomMessage = new System.Windows.Forms.Label();
             this.GanttDMoney = new KS.Gantt.Gantt();
             this.GanttDGMoney = new KS.Gantt.GanttDataGrid();
@@ -202,7 +202,7 @@ namespace GanttPlugin
             this.tbFindText.TabIndex = 1;
             this.tbFindText.Text = "Поиск";
             this.tbFindText.WordWrap = false;
-            this.tbFindText.TextChanged += new System.EventHandler(this.textBox1_TextChanged);
+            this.tbFindText.TextChanged += new System.EventHandler(this.tbFindText_TextChanged);
             this.tbFindText.Enter += new System.EventHandler(this.tbFindText_Enter);
             this.tbFindText.KeyDown += new System.Windows.Forms.KeyEventHandler(this.tbFindText_KeyDown);
             this.tbFindText.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.tbFindText_KeyPress);
@@ -228,7 +228,7 @@ namespace GanttPlugin
             this.panelGantt.Controls.Add(this.pnlCellLeft);
             this.panelGantt.Controls.Add(this.pnlCellBottom);
             this.panelGantt.Controls.Add(this.pnlCellTop);
-            this.panelGantt.Controls.Add(this.comboBox1);
+            this.panelGantt.Controls.Add(this.cbOfficer);
             this.panelGantt.Controls.Add(this.GanttDG);
             this.panelGantt.Controls.Add(this.panelFilterText);
             this.panelGantt.Controls.Add(this.lbDiagramBottomMessage);
@@ -306,20 +306,20 @@ namespace GanttPlugin
             this.pnlCellTop.TabIndex = 7;
             this.pnlCellTop.Visible = false;
             // 
-            // comboBox1
+            // cbOfficer
             // 
-            this.comboBox1.AutoCompleteMode = System.Windows.Forms.AutoCompleteMode.Append;
-            this.comboBox1.AutoCompleteSource = System.Windows.Forms.AutoCompleteSource.ListItems;
-            this.comboBox1.Font = new System.Drawing.Font("Verdana", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(204)));
-            this.comboBox1.FormattingEnabled = true;
-            this.comboBox1.Location = new System.Drawing.Point(87, 71);
-            this.comboBox1.Name = "comboBox1";
-            this.comboBox1.Size = new System.Drawing.Size(121, 21);
-            this.comboBox1.TabIndex = 2;
-            this.comboBox1.TabStop = false;
-            this.comboBox1.Visible = false;
-            this.comboBox1.KeyDown += new System.Windows.Forms.KeyEventHandler(this.comboBox1_KeyDown);
-            this.comboBox1.Leave += new System.EventHandler(this.comboBox1_Leave);
+            this.cbOfficer.AutoCompleteMode = System.Windows.Forms.AutoCompleteMode.Append;
+            this.cbOfficer.AutoCompleteSource = System.Windows.Forms.AutoCompleteSource.ListItems;
+            this.cbOfficer.Font = new System.Drawing.Font("Verdana", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(204)));
+            this.cbOfficer.FormattingEnabled = true;
+            this.cbOfficer.Location = new System.Drawing.Point(87, 71);
+            this.cbOfficer.Name = "cbOfficer";
+            this.cbOfficer.Size = new System.Drawing.Size(121, 21);
+            this.cbOfficer.TabIndex = 2;
+            this.cbOfficer.TabStop = false;
+            this.cbOfficer.Visible = false;
+            this.cbOfficer.KeyDown += new System.Windows.Forms.KeyEventHandler(this.cbOfficer_KeyDown);
+            this.cbOfficer.Leave += new System.EventHandler(this.cbOfficer_Leave);
             // 
             // lbDiagramBottomMessage
             // 
@@ -430,7 +430,7 @@ namespace GanttPlugin
             this.GanttPrintPreviewDialog.Name = "GanttprintPreviewDialog";
             this.GanttPrintPreviewDialog.ShowIcon = false;
             this.GanttPrintPreviewDialog.Visible = false;           
-            this.GanttPrintPreviewDialog.Load += new System.EventHandler(this.GantPtrintPreviewDialog_Load);
+            this.GanttPrintPreviewDialog.Load += new System.EventHandler(this.GanttPrintPreviewDialog_Load);
             // 
             // pageganttSetupDialog
             // 
@@ -484,7 +484,7 @@ namespace GanttPlugin
         private System.Windows.Forms.Panel pnlCellLeft;
         private System.Windows.Forms.Panel pnlCellBottom;
         private System.Windows.Forms.Panel pnlCellTop;
-        private System.Windows.Forms.ComboBox comboBox1;
+        private System.Windows.Forms.ComboBox cbOfficer;
         private System.Windows.Forms.Label lbDiagramBottomMessage;
         private KS.Gantt.Gantt GanttDMoney;
         private KS.Gantt.GanttDataGrid GanttDGMoney;

@@ -15,8 +15,8 @@ namespace GanttPlugin
     public partial class HdrVPluginGantt : VisualPlugin, IGanttInterface, IHYCrossPlatformInterface
     {
         private IGanttInterfaceEvents m_InterfaceEvents;
-        private string AEditRelationFromAct = "";
-        private string AEditRelationToAct = "";
+        private string mEditRelationFromAct = "";
+        private string mEditRelationToAct = "";
         private bool DoSetOfficer;
         private Rectangle Cell_Rect;
         private BarFormatStyle mBFS;
@@ -26,7 +26,7 @@ namespace GanttPlugin
         private DateTime mLastEndDT;
         private DateTime mLastStartDTMoney;
         private DateTime mLastEndDTMoney;
-        private Point MDbClick;
+        private Point mDbClick;
         private Point p1;
         private Point p2;
         private AdjustableArrowCap bigArrow;
@@ -354,17 +354,17 @@ namespace GanttPlugin
         {
             if (e.Column.Key != "Officer") return;
             e.Cancel = true;
-            comboBox1.Items.Clear();
+            cbOfficer.Items.Clear();
             for (int i = 0; i < e.Column.ValueList.Count; i++)
             {
-                comboBox1.Items.Add(e.Column.ValueList[i].Text);
-                if (Equals(e.Column.ValueList[i].Value, e.Item.GetProperty("Officer"))) comboBox1.SelectedIndex = i;
+                cbOfficer.Items.Add(e.Column.ValueList[i].Text);
+                if (Equals(e.Column.ValueList[i].Value, e.Item.GetProperty("Officer"))) cbOfficer.SelectedIndex = i;
             }
             UpdateSelectedCell();
-            comboBox1.Bounds = Cell_Rect;
-            comboBox1.Visible = true;
-            comboBox1.BringToFront();
-            comboBox1.Focus();
+            cbOfficer.Bounds = Cell_Rect;
+            cbOfficer.Visible = true;
+            cbOfficer.BringToFront();
+            cbOfficer.Focus();
         }
 
         private void GanttDGMoney_BeforeEdit(object sender, BeforeEditEventArgs e)
@@ -438,7 +438,7 @@ namespace GanttPlugin
         #endregion
 
         #region Поиск
-        private void textBox1_TextChanged(object sender, EventArgs e)
+        private void tbFindText_TextChanged(object sender, EventArgs e)
         {
             string aText = tbFindText.Text;
             bool aShowAll = (aText == "") || (aText == "Поиск");
@@ -559,7 +559,7 @@ namespace GanttPlugin
             mPrintPicture = null;
         }
 
-        private void GantPtrintPreviewDialog_Load(object sender, EventArgs e)
+        private void GanttPrintPreviewDialog_Load(object sender, EventArgs e)
         {
             GanttPrintPreviewDialog.WindowState = FormWindowState.Maximized;
         }

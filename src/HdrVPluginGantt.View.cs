@@ -74,9 +74,9 @@ namespace GanttPlugin
         private void tmrEditRelation_Tick(object sender, EventArgs e)
         {
             tmrEditRelation.Enabled = false;
-            m_InterfaceEvents.DoEditRelation(this.AEditRelationFromAct, this.AEditRelationToAct, false);
-            AEditRelationFromAct = "";
-            AEditRelationToAct = "";
+            m_InterfaceEvents.DoEditRelation(this.mEditRelationFromAct, this.mEditRelationToAct, false);
+            mEditRelationFromAct = "";
+            mEditRelationToAct = "";
         }
 
         public int GetColumnWidth(string AKey)
@@ -186,8 +186,8 @@ namespace GanttPlugin
                 if (GanttDG.TaskColumns[i].Key == "Officer")
                 {
                     var aKeyStr = "";
-                    if ((comboBox1.SelectedIndex > 0) && (comboBox1.SelectedIndex < GanttDG.TaskColumns[i].ValueList.Count))
-                        aKeyStr = comboBox1.Items[comboBox1.SelectedIndex].ToString();
+                    if ((cbOfficer.SelectedIndex > 0) && (cbOfficer.SelectedIndex < GanttDG.TaskColumns[i].ValueList.Count))
+                        aKeyStr = cbOfficer.Items[cbOfficer.SelectedIndex].ToString();
 
                     for (int j = 0; j < GanttDG.TaskColumns[i].ValueList.Count; j++)
                     {
@@ -206,18 +206,18 @@ namespace GanttPlugin
             }
         }
 
-        private void comboBox1_Leave(object sender, EventArgs e)
+        private void cbOfficer_Leave(object sender, EventArgs e)
         {
             if (DoSetOfficer) SetSelectedOfficer();
             DoSetOfficer = true;
-            comboBox1.Visible = false;
+            cbOfficer.Visible = false;
         }
 
-        private void comboBox1_KeyDown(object sender, KeyEventArgs e)
+        private void cbOfficer_KeyDown(object sender, KeyEventArgs e)
         {
             if ((e.KeyCode == Keys.Return) && (IsTableEditing()))
             {
-                comboBox1.Visible = false;
+                cbOfficer.Visible = false;
             }
         }
 
@@ -402,10 +402,10 @@ namespace GanttPlugin
 
                     
                 }
-                string aStr1 = e.Item.GetProperty("OfficerName").ToString();
-                if (aStr1 != "[без назначения]")
+                string aOfficerName = e.Item.GetProperty("OfficerName").ToString();
+                if (aOfficerName != "[без назначения]")
                 {
-                    e.Graphics.DrawString(aStr1, new System.Drawing.Font("Verdana", 8), new SolidBrush(Color.Black), new PointF(e.Item.Bounds.Right + aShift, e.Item.Bounds.Y));
+                    e.Graphics.DrawString(aOfficerName, new System.Drawing.Font("Verdana", 8), new SolidBrush(Color.Black), new PointF(e.Item.Bounds.Right + aShift, e.Item.Bounds.Y));
                 }
                 e.Item.FormatStyle.BackgroundStyle.Color = Color.Transparent;
                 e.Item.FormatStyle.BorderStyle.Color = Color.Transparent;
@@ -447,10 +447,10 @@ namespace GanttPlugin
                 MPoint2 = new Point(aDraw.Right + 4, aDraw.Y + 5);
                 mBFS.BorderStyle.DrawLine(e.Graphics, MPoint1, MPoint2);
 
-                string aStr1 = e.Item.GetProperty("OfficerName").ToString();
-                if (aStr1 != "[без назначения]")
+                string aOfficerName = e.Item.GetProperty("OfficerName").ToString();
+                if (aOfficerName != "[без назначения]")
                 {
-                    e.Graphics.DrawString(aStr1, new System.Drawing.Font("Verdana", 8), new SolidBrush(Color.Black), new PointF(e.Item.Bounds.Right, e.Item.Bounds.Y));
+                    e.Graphics.DrawString(aOfficerName, new System.Drawing.Font("Verdana", 8), new SolidBrush(Color.Black), new PointF(e.Item.Bounds.Right, e.Item.Bounds.Y));
                 }
                 
                 e.Cancel = true;

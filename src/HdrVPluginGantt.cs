@@ -16,16 +16,16 @@ namespace GanttPlugin
             string str = "";
             if ((AGi != null) && (AGc != null))
             {
-                object objA = AGrid.GetItemProperty(AGi, "ind");
-                if (objA != null)
+                object aKey = AGrid.GetItemProperty(AGi, "ind");
+                if (aKey != null)
                 {
-                    GanttItem item = this.GetItemByID(AGantt, objA.ToString());
+                    GanttItem item = this.GetItemByID(AGantt, aKey.ToString());
                     if (item != null)
                     {
                         if (item is TaskItem)
                         {
-                            TaskItem item2 = item as TaskItem;
-                            switch (item2.Status)
+                            TaskItem aTask = item as TaskItem;
+                            switch (aTask.Status)
                             {
                                 case TaskItem.TaskStates.Assigned:
                                     str = str + "Назначена";
@@ -52,7 +52,7 @@ namespace GanttPlugin
                                     break;
                             }
                             str = str + "\r\n";
-                            switch (item2.Priority)
+                            switch (aTask.Priority)
                             {
                                 case TaskItem.TaskPriorities.High:
                                 case TaskItem.TaskPriorities.ExtraHigh:
@@ -76,10 +76,10 @@ namespace GanttPlugin
         private void OnHintGanttDG(Gantt AGantt, GanttDataGrid AGanttDG, int AX, int AY)
         {
             GanttItem item = null;
-            int num = AGanttDG.RowIndexFromPoint(AY);
-            if (num >= 0)
+            int aRow = AGanttDG.RowIndexFromPoint(AY);
+            if (aRow >= 0)
             {
-                item = AGantt.ItemByRowIndex(num);
+                item = AGantt.ItemByRowIndex(aRow);
             }
             GanttDataColumn column = AGanttDG.ColumnFromPoint(AX);
             if ((item != null) && (column != null))
@@ -233,16 +233,16 @@ namespace GanttPlugin
 
                 case 1:
                 {
-                    int num = 0;
+                    int aDiagramWidth = 0;
                     if ((((this.GanttD.Tasks.Count * 24) + (this.GanttD.Groups.Count * 24)) + this.GanttD.HeaderManager.Height) <= this.GanttD.Height)
                     {
-                        num = 1;
+                        aDiagramWidth = 1;
                         this.GanttD.Width = 1;
                         this.GanttD.Left = this.panelGantt.Width - this.GanttD.Width;
                     }
                     else
                     {
-                        num = 18;
+                        aDiagramWidth = 18;
                         this.GanttD.Width = 18;
                         this.GanttD.Left = this.panelGantt.Width - this.GanttD.Width;
                         this.pnlTopScroll.Top = this.GanttD.Top;
@@ -252,7 +252,7 @@ namespace GanttPlugin
                     this.panelSplitter.Visible = false;
                     this.SetLongColumnList();
                     this.GanttDG.Visible = true;
-                    this.GanttDG.Width = this.panelGantt.Width - num;
+                    this.GanttDG.Width = this.panelGantt.Width - aDiagramWidth;
                     break;
                 }
                 case 2:
@@ -297,21 +297,21 @@ namespace GanttPlugin
                 }
             }
             // показанные снова действия подчиняются поиску
-            if (AEnabled) this.textBox1_TextChanged(this, EventArgs.Empty);
+            if (AEnabled) this.tbFindText_TextChanged(this, EventArgs.Empty);
         }
 
         private void GanttD_MouseDown(object sender, MouseEventArgs e)
         {
             if ((e.Clicks == 2) && (e.Button == MouseButtons.Left))
             {
-                this.MDbClick.X = e.X;
-                this.MDbClick.Y = e.Y;
+                this.mDbClick.X = e.X;
+                this.mDbClick.Y = e.Y;
                 this.GanttD.Invalidate();
             }
             else
             {
-                this.MDbClick.X = 0;
-                this.MDbClick.Y = 0;
+                this.mDbClick.X = 0;
+                this.mDbClick.Y = 0;
             }
             this.GanttD.Invalidate();
         }
@@ -324,7 +324,7 @@ namespace GanttPlugin
         {
             if (!AResult)
             {
-                if (this.MDbClick.IsEmpty)
+                if (this.mDbClick.IsEmpty)
                 {
                     AResult = false;
                 }
@@ -339,7 +339,7 @@ namespace GanttPlugin
                             AEndP = AStartP;
                             AStartP = point;
                         }
-                        AResult = (Math.Abs(this.MDbClick.X - AEndP.X) < 3) && ((this.MDbClick.Y > AStartP.Y) && (this.MDbClick.Y < AEndP.Y));
+                        AResult = (Math.Abs(this.mDbClick.X - AEndP.X) < 3) && ((this.mDbClick.Y > AStartP.Y) && (this.mDbClick.Y < AEndP.Y));
                     }
                     else if (AStartP.Y == AEndP.Y)
                     {
@@ -349,7 +349,7 @@ namespace GanttPlugin
                             AEndP = AStartP;
                             AStartP = point;
                         }
-                        AResult = (Math.Abs(this.MDbClick.Y - AEndP.Y) < 3) && ((this.MDbClick.X > AStartP.X) && (this.MDbClick.X < AEndP.X));
+                        AResult = (Math.Abs(this.mDbClick.Y - AEndP.Y) < 3) && ((this.mDbClick.X > AStartP.X) && (this.mDbClick.X < AEndP.X));
                     }
                     else
                     {
@@ -362,9 +362,9 @@ namespace GanttPlugin
         private void GanttD_BeforeDrawRelation(object sender, GanttRelationDrawEventArgs e)
         {
             Pen pen = new Pen(Color.Blue, 2f);
-            string str = e.Item1.GetProperty("ind").ToString();
-            string str2 = e.Item2.GetProperty("ind").ToString();
-            int relType = this.GetRelationType(str2, str);
+            string aFromKey = e.Item1.GetProperty("ind").ToString();
+            string aToKey = e.Item2.GetProperty("ind").ToString();
+            int relType = this.GetRelationType(aToKey, aFromKey);
             bool iSDbClick = false;
             if (relType == 2)
             {
@@ -655,10 +655,10 @@ namespace GanttPlugin
             pen.Dispose();
             if (iSDbClick)
             {
-                this.MDbClick.X = 0;
-                this.MDbClick.Y = 0;
-                this.AEditRelationFromAct = str;
-                this.AEditRelationToAct = str2;
+                this.mDbClick.X = 0;
+                this.mDbClick.Y = 0;
+                this.mEditRelationFromAct = aFromKey;
+                this.mEditRelationToAct = aToKey;
                 this.tmrEditRelation.Enabled = true;
             }
         }
@@ -675,15 +675,15 @@ namespace GanttPlugin
 
         public bool IsTableEditing()
         {
-            return (this.GanttDG.IsEditing || this.comboBox1.Visible);
+            return (this.GanttDG.IsEditing || this.cbOfficer.Visible);
         }
 
         public void TableEditingCancel()
         {
             this.GanttDG.EndEdit(false);
             // Leave при скрытии списка придёт, только если список в фокусе
-            this.DoSetOfficer = !this.comboBox1.Focused;
-            this.comboBox1.Visible = false;
+            this.DoSetOfficer = !this.cbOfficer.Focused;
+            this.cbOfficer.Visible = false;
         }
 
         public void AddToSelected(string AActionKey)
@@ -734,12 +734,12 @@ namespace GanttPlugin
             {
                 return false;
             }
-            bool flag = (itemByID as GroupItem).ChildCount == 0;
-            if (flag)
+            bool aWithoutChilds = (itemByID as GroupItem).ChildCount == 0;
+            if (aWithoutChilds)
             {
                 this.GanttD.Groups.Remove(itemByID as GroupItem);
             }
-            return flag;
+            return aWithoutChilds;
         }
 
         private void DoRemoveGroup(GroupItem AGroup)

@@ -236,7 +236,7 @@ namespace HdrGanttPlugin.Tests
 
             Mouse(Table, "OnMouseDown", MouseButtons.Left, Cell(1, "Officer"));
             Key(Table, Keys.F2);
-            Assert.True(Get<ComboBox>("comboBox1").Visible);
+            Assert.True(Get<ComboBox>("cbOfficer").Visible);
             Assert.True(mGantt.IsTableEditing());
             mGantt.TableEditingCancel();
             Assert.False(mGantt.IsTableEditing());

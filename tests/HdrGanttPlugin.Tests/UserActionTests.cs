@@ -204,7 +204,7 @@ namespace HdrGanttPlugin.Tests
             mGantt.TableEditingCancel();
             Mouse(Table, "OnMouseDown", MouseButtons.Left, Cell(1, "Officer"));
             Key(Table, Keys.F2);
-            ComboBox aBox = Get<ComboBox>("comboBox1");
+            ComboBox aBox = Get<ComboBox>("cbOfficer");
             Assert.Equal(new[] { "[без назначения]", "Иванов" }, aBox.Items.Cast<string>());
             Assert.Equal(0, aBox.SelectedIndex);
             aBox.SelectedIndex = 1;
