@@ -10,7 +10,7 @@ using Xunit;
 
 namespace HdrGanttPlugin.Tests
 {
-    /// <summary>Jobs 1 to 16: what the host asks through IGanttInterface.</summary>
+    /// <summary>What the host asks through IGanttInterface.</summary>
     public class HostCallTests : PluginFixture
     {
         [Fact]

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace HdrGanttPlugin.Tests
 {
-    /// <summary>Jobs 17 to 26: what a user does, through the stand-in controls' own input methods.</summary>
+    /// <summary>What a user does, through the stand-in controls' own input methods.</summary>
     public class UserActionTests : PluginFixture
     {
         private static readonly int Blue = Color.FromArgb(0, 0, 255).ToArgb();
